@@ -1,0 +1,14 @@
+namespace ArcadeTowerDefense
+{
+    /// <summary>
+    /// These variant labels are used as they stand.
+    /// </summary>
+    public enum EntityVariant
+    {
+        A,
+        B,
+        C,
+        D,
+        S
+    }
+}

@@ -1,0 +1,12 @@
+namespace ArcadeTowerDefense.Input
+{
+    /// <summary>
+    /// Has no members; constructing it does nothing.
+    /// </summary>
+    public class Accelerometer
+    {
+        public Accelerometer()
+        {
+        }
+    }
+}
