@@ -10,6 +10,8 @@ namespace ArcadeTowerDefense
         {
             using (ArcadeTowerDefenseGame game = new ArcadeTowerDefenseGame())
             {
+                // The phone's touch screen and Back button, played with the mouse and Escape.
+                game.Components.Add(new Stubs.PhoneInput(game));
                 game.Run();
             }
         }

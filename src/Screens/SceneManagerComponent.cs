@@ -227,7 +227,8 @@ namespace ArcadeTowerDefense.Screens
 						this.Enabled = false;
 						this.hud.Visible = false;
 						
-						this.isGamePlaying = false;
+						this.isGamePlaying = true;
+						this.currentGameDuration = TimeSpan.Zero;
 					}
 				}
 			}
@@ -466,7 +467,8 @@ namespace ArcadeTowerDefense.Screens
 				this.Enabled = false;
 				this.hud.Visible = false;
 				
-				this.isGamePlaying = false;
+				this.isGamePlaying = true;
+				this.currentGameDuration = TimeSpan.Zero;
 			}
 		}
 		
