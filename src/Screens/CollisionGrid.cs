@@ -62,7 +62,7 @@ namespace ArcadeTowerDefense.Screens
 					if(j-1 >= 0)
 						cell.AdjacentCells.Add (Array [i, j-1]);
 					
-					if(j < Height)
+					if(j < Width)
 						cell.AdjacentCells.Add (Array [i, j+1]);
 					
 					if(i-1 >= 0)
