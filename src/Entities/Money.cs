@@ -41,9 +41,9 @@ namespace ArcadeTowerDefense.Entities {
 				if(Position.X < gameState.ActiveScene.Boundary.Left)
 					Velocity.X += 0.1f;
 				if(Position.Y < gameState.ActiveScene.Boundary.Top)
-					Velocity.Y += 0.1f;
-				if(Position.Y > gameState.ActiveScene.Boundary.Bottom)
 					Velocity.Y -= 0.1f;
+				if(Position.Y > gameState.ActiveScene.Boundary.Bottom)
+					Velocity.Y += 0.1f;
 			}
 		}
 
