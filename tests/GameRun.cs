@@ -7,6 +7,7 @@ using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.GamerServices;
 using Stubs;
 using Xunit;
 using Xunit.Abstractions;
@@ -150,6 +151,24 @@ namespace ArcadeTowerDefense.Tests
                 Game.SceneManager.GameDuration = TimeSpan.Zero;
             });
             Until(() => !Scene<bool>("isGamePlaying"));
+        }
+
+        /// <summary>
+        /// Plays the action as the bought game, then puts the trial back, in the scene too, which
+        /// keeps what it read at the end of a round.
+        /// </summary>
+        public void FullVersion(Action action)
+        {
+            Guide.IsTrialMode = false;
+            try
+            {
+                action();
+            }
+            finally
+            {
+                Guide.IsTrialMode = true;
+                OnGame(() => Game.SceneManager.IsTrial = true);
+            }
         }
 
         public T Scene<T>(string field)

@@ -5,7 +5,6 @@ using ArcadeTowerDefense.Components.Video;
 using ArcadeTowerDefense.Entities;
 using ArcadeTowerDefense.Screens;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Media;
 using Mogade;
 using Xunit;
@@ -230,40 +229,40 @@ namespace ArcadeTowerDefense.Tests
             File.WriteAllLines(GameRun.LeaderboardFile, Enumerable.Range(1, 12).Select(i => "p" + i + "\t" + (i * 100 + 5)));
             GameRun.WriteStore("name.txt", null);
             GameRun.WriteStore("score.txt", "100");
-            Guide.IsTrialMode = false;
             try
             {
-                // A blank name drops the submission and saves no name.
-                Console.SetIn(new StringReader("   \n"));
-                run.Start();
-                run.EndRound(650);
-                run.Frames(10);
-                Assert.Equal("650", GameRun.ReadStore("score.txt"));
-                Assert.Equal(650, run.OnGame(() => run.State.CurrentHighScore));
-                Assert.Null(GameRun.ReadStore("name.txt"));
-                Assert.Equal(12, File.ReadAllLines(GameRun.LeaderboardFile).Length);
+                run.FullVersion(() =>
+                {
+                    // A blank name drops the submission and saves no name.
+                    Console.SetIn(new StringReader("   \n"));
+                    run.Start();
+                    run.EndRound(650);
+                    run.Frames(10);
+                    Assert.Equal("650", GameRun.ReadStore("score.txt"));
+                    Assert.Equal(650, run.OnGame(() => run.State.CurrentHighScore));
+                    Assert.Null(GameRun.ReadStore("name.txt"));
+                    Assert.Equal(12, File.ReadAllLines(GameRun.LeaderboardFile).Length);
 
-                Console.SetIn(new StringReader("Tester\n"));
-                run.Start();
-                run.EndRound(700);
-                run.Until(() => run.Scene<System.Collections.Generic.List<Score>>("scores").Count == 10);
+                    Console.SetIn(new StringReader("Tester\n"));
+                    run.Start();
+                    run.EndRound(700);
+                    run.Until(() => run.Scene<System.Collections.Generic.List<Score>>("scores").Count == 10);
 
-                Assert.Equal("Tester", GameRun.ReadStore("name.txt"));
-                Assert.Equal("700", GameRun.ReadStore("score.txt"));
-                Assert.Contains("Tester\t700", File.ReadAllLines(GameRun.LeaderboardFile));
-                Assert.Equal(7, run.OnGame(() => run.Scene<int>("playerRank")));
-                Assert.Equal(13, run.OnGame(() => run.Scene<int>("numberOfLeaderboardEntries")));
-                Assert.Equal("Tester", run.OnGame(() => run.Scene<System.Collections.Generic.List<Score>>("scores")[5].UserName));
-                // The player's row is drawn in orange-red, the others in white.
-                run.Frames(2);
-                Assert.InRange(run.Pixels(new Rectangle(255, 290, 400, 20), c => c.R > 200 && c.G < 120 && c.B < 60), 100, 3000);
-                Assert.InRange(run.Pixels(new Rectangle(255, 190, 400, 100), GameRun.White), 500, 10000);
+                    Assert.Equal("Tester", GameRun.ReadStore("name.txt"));
+                    Assert.Equal("700", GameRun.ReadStore("score.txt"));
+                    Assert.Contains("Tester\t700", File.ReadAllLines(GameRun.LeaderboardFile));
+                    Assert.Equal(7, run.OnGame(() => run.Scene<int>("playerRank")));
+                    Assert.Equal(13, run.OnGame(() => run.Scene<int>("numberOfLeaderboardEntries")));
+                    Assert.Equal("Tester", run.OnGame(() => run.Scene<System.Collections.Generic.List<Score>>("scores")[5].UserName));
+                    // The player's row is drawn in orange-red, the others in white.
+                    run.Frames(2);
+                    Assert.InRange(run.Pixels(new Rectangle(255, 290, 400, 20), c => c.R > 200 && c.G < 120 && c.B < 60), 100, 3000);
+                    Assert.InRange(run.Pixels(new Rectangle(255, 190, 400, 100), GameRun.White), 500, 10000);
+                });
             }
             finally
             {
                 Console.SetIn(new StringReader(string.Empty));
-                Guide.IsTrialMode = true;
-                run.OnGame(() => run.Game.SceneManager.IsTrial = true);
             }
         }
 
@@ -293,8 +292,7 @@ namespace ArcadeTowerDefense.Tests
         [Fact]
         public void ATapOnTheGameOverScreenRestartsTheFullVersion()
         {
-            Guide.IsTrialMode = false;
-            try
+            run.FullVersion(() =>
             {
                 run.Start();
                 for (int i = 0; i < 2; i++)
@@ -306,12 +304,7 @@ namespace ArcadeTowerDefense.Tests
                     Assert.Equal(0, run.OnGame(() => run.State.Player.Score));
                     Assert.Equal(SceneManagerComponent.FullGameDuration, run.OnGame(() => run.Game.SceneManager.GameDuration));
                 }
-            }
-            finally
-            {
-                Guide.IsTrialMode = true;
-                run.OnGame(() => run.Game.SceneManager.IsTrial = true);
-            }
+            });
         }
 
         [Fact]
