@@ -128,8 +128,8 @@ namespace Mogade.WindowsPhone
         }
 
         /// <summary>
-        /// Page 0 is the named player's entry with up to five entries on each side, best first; each
-        /// further page moves ten places down. A name that is not on the board counts as first.
+        /// The named player's entry with up to five entries on each side, best first; the game asks
+        /// for page 0 only, so no other page is kept. A name that is not on the board counts as first.
         /// </summary>
         public void GetLeaderboard(string leaderboardId, LeaderboardScope scope, string userName, int page, Action<Response<LeaderboardScores>> callback)
         {
@@ -140,7 +140,7 @@ namespace Mogade.WindowsPhone
                     .OrderByDescending(s => s.Points).ThenBy(s => s.UserName, StringComparer.Ordinal)
                     .ToList();
 
-            int centre = Math.Max(0, ordered.FindIndex(s => s.UserName == userName)) + page * 10;
+            int centre = Math.Max(0, ordered.FindIndex(s => s.UserName == userName));
             int first = Math.Max(0, centre - 5);
             List<Score> around = ordered.Skip(first).Take(centre + 6 - first).ToList();
             callback(new Response<LeaderboardScores> { Success = true, Data = new LeaderboardScores { Scores = around } });
