@@ -1,8 +1,9 @@
 // Stand-in for the phone's touch screen and hardware Back button, added to the game by
 // Program.Main. The left mouse button is a finger: its press and release reach MonoGame's
 // TouchPanel, which makes the Tap gestures the game reads. Escape is Back: one press reads as Back
-// pressed for one frame, through a virtual SDL game controller that MonoGame's GamePad sees as
-// player one. Tests tap, press Back, tilt and act through the same component, on the game's thread.
+// pressed in exactly one whole Update, however many run between two SDL polls, through a virtual
+// SDL game controller that MonoGame's GamePad sees as player one. Tests tap, press Back, tilt and
+// act through the same component, on the game's thread.
 using System;
 using System.Collections.Concurrent;
 using System.Reflection;
@@ -40,8 +41,9 @@ namespace Stubs
 
         public PhoneInput(Game game) : base(game)
         {
-            // Runs before the game's own components, so what it feeds in is read this frame.
-            UpdateOrder = int.MinValue;
+            // Runs after the game's own components, so what it feeds in is read from the start of
+            // the next Update, the game's own HandleInput included.
+            UpdateOrder = int.MaxValue;
             Current = this;
         }
 
@@ -70,15 +72,16 @@ namespace Stubs
         }
 
         /// <summary>
-        /// Holds the phone at this reading instead of the arrow keys; null gives the keys back.
+        /// Holds the phone at this reading instead of the arrow keys from the next Update on; null
+        /// gives the keys back.
         /// </summary>
         public void SetTilt(Vector3? acceleration)
         {
-            Accelerometer.Tilt = acceleration;
+            Invoke(() => Accelerometer.Tilt = acceleration);
         }
 
         /// <summary>
-        /// Runs the action on the game's thread at the start of the next frame's updates.
+        /// Runs the action on the game's thread at the end of the next Update.
         /// </summary>
         public void Invoke(Action action)
         {
@@ -102,8 +105,8 @@ namespace Stubs
                 Touch(touch.Item1, touch.Item2);
             }
 
-            // SDL takes the button when it polls at the start of the next frame, so Back reads as
-            // pressed for that one frame and is let go in it.
+            // SDL_JoystickUpdate applies the button at once, not at the next poll, so Back reads as
+            // pressed in the next Update only and is let go at its end.
             bool escape = Keyboard.GetState().IsKeyDown(Keys.Escape);
             bool back = backRequested || (escape && !escapeDown);
             backRequested = false;
@@ -112,6 +115,7 @@ namespace Stubs
             {
                 backDown = back;
                 SDL_JoystickSetVirtualButton(joystick, BackButton, (byte)(back ? 1 : 0));
+                SDL_JoystickUpdate();
             }
         }
 
@@ -139,5 +143,8 @@ namespace Stubs
 
         [DllImport(Sdl)]
         private static extern int SDL_JoystickSetVirtualButton(IntPtr joystick, int button, byte value);
+
+        [DllImport(Sdl)]
+        private static extern void SDL_JoystickUpdate();
     }
 }
