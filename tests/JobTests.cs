@@ -97,7 +97,9 @@ namespace ArcadeTowerDefense.Tests
                 Assert.True(right.X > start.X + 20, "right tilt moves the ship right");
                 Assert.True(up.Y < right.Y - 20, "forward tilt moves the ship up");
 
-                run.Frames(5000 / 32);
+                // Past 5 s on the round clock by more than the half second of updates MonoGame
+                // runs at most before it draws again.
+                run.Until(() => run.Scene<TimeSpan>("currentGameDuration") > TimeSpan.FromSeconds(5.5));
                 Assert.InRange(run.Pixels(hint, GameRun.White), 0, 100);
             }
             finally
@@ -172,15 +174,29 @@ namespace ArcadeTowerDefense.Tests
             run.Start();
             run.OnGame(() => run.State.Player.Multiplier = 2);
             Spawn(new Vector2(400, 0), Vector2.Zero);
-            run.Until(() => !run.State.Player.IsActive);
+            // The round clock when the hit came, and when the ship was last seen away and first
+            // seen back, each read on the game's thread.
+            TimeSpan hit = TimeSpan.Zero, away = TimeSpan.Zero, back = TimeSpan.Zero;
+            run.Until(() =>
+            {
+                hit = run.Scene<TimeSpan>("currentGameDuration") - run.Scene<TimeSpan>("timeSincePlayerDeath");
+                return !run.State.Player.IsActive;
+            });
 
             Assert.DoesNotContain(run.OnGame(() => run.State.Entities.ToList()), e => e.IsActive);
             Assert.Equal(2, run.OnGame(() => run.State.Player.Multiplier));
 
-            int frames = 0;
-            while (!run.OnGame(() => run.State.Player.IsActive))
-                frames++;
-            Assert.InRange(frames, 3000 / 32 - 3, 3000 / 32 + 3);
+            run.Until(() =>
+            {
+                bool active = run.State.Player.IsActive;
+                if (active)
+                    back = run.Scene<TimeSpan>("currentGameDuration");
+                else
+                    away = run.Scene<TimeSpan>("currentGameDuration");
+                return active;
+            });
+            Assert.True(away - hit < TimeSpan.FromSeconds(3), "away until " + (away - hit));
+            Assert.True(back - hit >= TimeSpan.FromSeconds(3), "back at " + (back - hit));
             Point centre = run.OnGame(() => run.State.ActiveScene.Boundary.Center);
             Assert.Equal(new Vector2(centre.X, centre.Y), run.OnGame(() => run.State.Player.Position));
             Assert.True(run.OnGame(() => run.State.Player.Shield.IsActive));
@@ -192,7 +208,12 @@ namespace ArcadeTowerDefense.Tests
             run.Start();
             for (int i = 0; i < 2; i++)
             {
+                // The second press comes in a frame that runs late, as on a slow phone: MonoGame
+                // then runs several updates before it polls the input again.
+                if (i == 1)
+                    run.Phone.Invoke(() => System.Threading.Thread.Sleep(200));
                 run.Back();
+                Assert.True(run.OnGame(() => run.Game.InGame));
                 Assert.True(run.OnGame(() => run.State.IsPaused));
                 Assert.Equal(MediaState.Paused, run.OnGame(() => MediaPlayer.State));
                 Assert.False(run.OnGame(() => run.Game.Exploder.Enabled));
@@ -209,7 +230,7 @@ namespace ArcadeTowerDefense.Tests
         {
             run.Start();
             run.OnGame(() => run.State.Player.Score = 90);
-            run.Frames(20);
+            run.Until(() => run.Scene<TimeSpan>("currentGameDuration") > TimeSpan.FromSeconds(1));
             run.Back();
             run.Back();
 
@@ -237,7 +258,7 @@ namespace ArcadeTowerDefense.Tests
                     Console.SetIn(new StringReader("   \n"));
                     run.Start();
                     run.EndRound(650);
-                    run.Frames(10);
+                    run.Until(() => Console.In.Peek() < 0);
                     Assert.Equal("650", GameRun.ReadStore("score.txt"));
                     Assert.Equal(650, run.OnGame(() => run.State.CurrentHighScore));
                     Assert.Null(GameRun.ReadStore("name.txt"));
