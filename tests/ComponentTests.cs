@@ -244,6 +244,15 @@ namespace ArcadeTowerDefense.Tests
             turret.State = EntityState.Firing;
             director.Update(Step.Of(32));
             director.CycleAudio();
+
+            // A turret that was inactive when the pools were cycled still sounds once it is back.
+            var pools = (List<NotePool>)typeof(AudioDirector).GetField("NotePools", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(director);
+            pools.Add(pool);
+            director.RegisterTurret(turret);
+            turret.IsActive = false;
+            director.CycleAudio();
+            turret.IsActive = true;
+            run.OnGame(() => director.Update(Step.Of(32)));
         }
     }
 }

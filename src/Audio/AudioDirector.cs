@@ -42,14 +42,14 @@ namespace ArcadeTowerDefense.Audio {
 		}
 
 		/// <summary>
-		/// Reassigns random pools to active turrets only, so inactive ones are left without an
+		/// Reassigns a random pool to every registered turret, active or not, so each keeps an
 		/// entry.
 		/// </summary>
 		public void CycleAudio ()
 		{
 			EntityLookup.Clear ();
 			foreach (var turret in Entities) {
-				if (turret.IsActive && !EntityLookup.ContainsKey (turret)) {
+				if (!EntityLookup.ContainsKey (turret)) {
 					var index = random.Next (0, NotePools.Count);
 					EntityLookup.Add (turret, NotePools [index]);
 				}
