@@ -181,11 +181,11 @@ namespace ArcadeTowerDefense {
         }
 
         public bool CollidesWith(Entity e2) {
-            // Compares squared values to avoid a square root, but adds the squared radii rather
-            // than squaring their sum. Example: two radii of 15 collide under about 21.2 px, not
-            // 30.
+            // Compares squared values against the square of the summed radii. Example: two radii
+            // of 15 collide under 30 px.
             float dist = (this.Position - e2.Position).LengthSquared();
-            if (dist < this.RadiusSquared + e2.RadiusSquared) {
+            float radii = (float)(Math.Sqrt(this.RadiusSquared) + Math.Sqrt(e2.RadiusSquared));
+            if (dist < radii * radii) {
                 return true;
             }
 

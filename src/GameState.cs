@@ -59,9 +59,9 @@ namespace ArcadeTowerDefense
 			CurrentMissileTurretCost = DifficultySettings.InitialMissileTurretCost;
 
             LevelDirector = new LevelDirector(this);
-            // This copies the delegate value held now; since OnNewWaveQueued is null here, a
-            // handler assigned to it later never reaches the director.
-            LevelDirector.OnWaveSpawned = OnNewWaveQueued;
+            // Reads OnNewWaveQueued when the wave comes, so a handler assigned to it later is
+            // still called.
+            LevelDirector.OnWaveSpawned = () => { if (OnNewWaveQueued != null) OnNewWaveQueued(); };
             LevelDirector.OnLevelCompleted = GameState_OnLevelCompleted;
 
             // Must run after LevelDirector exists, since SetActiveLevel resets it, and before the
@@ -129,8 +129,7 @@ namespace ArcadeTowerDefense
 		}
         		
 		/// <summary>
-		/// Unlike the constructor, this sets Money to 0, not 500, and keeps levelIndex and
-		/// ActiveScene as they are.
+		/// Restores the starting Money of 500, and keeps levelIndex and ActiveScene as they are.
 		/// </summary>
 		public void Reset()
 		{
@@ -147,7 +146,7 @@ namespace ArcadeTowerDefense
 				e.Reset ();
 			});
 
-			Money = 0;
+			Money = 500;
 			CurrentTurretCost = DifficultySettings.InitialStandardTurretCost;
 			CurrentMissileTurretCost = DifficultySettings.InitialMissileTurretCost;
 		}
@@ -272,11 +271,9 @@ namespace ArcadeTowerDefense
         public Enemy GetCargoEnemy(EntityVariant variant)
         {
             Enemy e = GetEnemyFromPool (); 
+            e.Health = 200 * DifficultySettings.CargoEnemyHealthModifier;
             SetEnemyVariantModifiers (variant, e);
 
-            // Replaces any variant health factor: with a modifier of 1.5, health becomes 300
-            // whatever the variant.
-            e.Health = 200 * DifficultySettings.CargoEnemyHealthModifier;
             e.SpeedModifier = e.SpeedModifier * DifficultySettings.CargoEnemySpeedModifier;
             e.AnimationType = AnimationType.Static;
 
@@ -286,9 +283,9 @@ namespace ArcadeTowerDefense
         public Enemy GetShip2Enemy(EntityVariant variant)
         {
             Enemy e = GetEnemyFromPool (); 
+            e.Health = 80 * DifficultySettings.Ship2EnemyHealthModifier;
             SetEnemyVariantModifiers (variant, e);
     
-            e.Health = 80 * DifficultySettings.Ship2EnemyHealthModifier;
             e.SpeedModifier = e.SpeedModifier * DifficultySettings.Ship2EnemySpeedModifier;
             e.AnimationType = AnimationType.Static;
 
@@ -298,9 +295,9 @@ namespace ArcadeTowerDefense
         public Enemy GetShip3Enemy(EntityVariant variant)
         {
             Enemy e = GetEnemyFromPool (); 
+            e.Health = 80 * DifficultySettings.Ship3EnemyHealthModifier;
             SetEnemyVariantModifiers (variant, e);
 
-            e.Health = 80 * DifficultySettings.Ship3EnemyHealthModifier;
             e.SpeedModifier = e.SpeedModifier * DifficultySettings.Ship3EnemySpeedModifier;
             e.AnimationType = AnimationType.Static;
 
@@ -310,9 +307,9 @@ namespace ArcadeTowerDefense
         public Enemy GetShip6Enemy(EntityVariant variant)
         {
             Enemy e = GetEnemyFromPool (); 
+            e.Health = 80 * DifficultySettings.StandardEnemyHealthModifier;
             SetEnemyVariantModifiers (variant, e);
 
-            e.Health = 80 * DifficultySettings.StandardEnemyHealthModifier;
             e.SpeedModifier = e.SpeedModifier * DifficultySettings.StandardEnemySpeedModifier;
             e.AnimationType = AnimationType.Static;
 
@@ -323,9 +320,9 @@ namespace ArcadeTowerDefense
         public Enemy GetHunterEnemy(EntityVariant variant)
         {
             Enemy e = GetEnemyFromPool ();
+            e.Health = 20 * DifficultySettings.HunterEnemyHealthModifier;
             SetEnemyVariantModifiers (variant, e);
 
-            e.Health = 20 * DifficultySettings.HunterEnemyHealthModifier;
             // Speed is absolute here, so variant D's fivefold speed is discarded.
             e.SpeedModifier = 1.9f * DifficultySettings.HunterEnemySpeedModifier;
             e.AnimationType = AnimationType.Static;
@@ -336,9 +333,9 @@ namespace ArcadeTowerDefense
         public Enemy GetStandardEnemy(EntityVariant variant)
 		{
 			Enemy e = GetEnemyFromPool ();
+			e.Health = 80 * DifficultySettings.StandardEnemyHealthModifier;
 			SetEnemyVariantModifiers (variant, e);
 
-			e.Health = 80 * DifficultySettings.StandardEnemyHealthModifier;
 			e.SpeedModifier = e.SpeedModifier * DifficultySettings.StandardEnemySpeedModifier;
 			e.AnimationType = AnimationType.Static;
 
@@ -348,10 +345,10 @@ namespace ArcadeTowerDefense
 		public Enemy GetSpeedyEnemy(EntityVariant variant)
 		{
 			Enemy e = GetEnemyFromPool ();
+			e.Health = 40 * DifficultySettings.SpeedyEnemyHealthModifier;
 			SetEnemyVariantModifiers (variant, e);
 
 			e.SpeedModifier = 5 * DifficultySettings.SpeedyEnemySpeedModifier;
-			e.Health = 40 * DifficultySettings.SpeedyEnemyHealthModifier;
 
 			e.AnimationType = AnimationType.Static;
 
@@ -361,10 +358,10 @@ namespace ArcadeTowerDefense
 		public Enemy GetBeefyEnemy(EntityVariant variant)
 		{
 			Enemy e = GetEnemyFromPool ();
+			e.Health = 160 * DifficultySettings.BeefyEnemyHealthModifier;
 			SetEnemyVariantModifiers (variant, e);
 
 			e.SpeedModifier = 1 * DifficultySettings.BeefyEnemySpeedModifier;
-			e.Health = 160 * DifficultySettings.BeefyEnemyHealthModifier;
 
 			e.AnimationType = AnimationType.Animated;
 			// The sprite survives pooling, so it is created once per enemy object and reused
@@ -525,9 +522,7 @@ namespace ArcadeTowerDefense
                         for (int j = 0; j < c.Entities.Count; j++)
                         {
                             Entity e = c.Entities[j];
-                            Vector2 delta = entity.Position - e.Position;
-                            
-                            if (delta.LengthSquared() < (entity.RadiusSquared + e.RadiusSquared))
+                            if (entity.CollidesWith(e))
                             {
                                 entity.HandleCollision(e);
                             }
@@ -541,7 +536,7 @@ namespace ArcadeTowerDefense
                             {
                                 Entity e = adjacentCell.Entities[z];
 
-                                if ((entity.Position - e.Position).LengthSquared() < entity.RadiusSquared + e.RadiusSquared)
+                                if (entity.CollidesWith(e))
                                 {
                                     entity.HandleCollision(e);
                                 }
@@ -610,9 +605,9 @@ namespace ArcadeTowerDefense
 
 				if (entity.IsActive) 
 				{
-                    // Counts every active pooled entity, including pickups and bosses, not only
-                    // enemies.
-                    enemies++;
+                    // Counts active enemies and bosses only, not pickups.
+                    if (entity is Enemy)
+                        enemies++;
 					list.Add (entity);
 				}
 				

@@ -58,7 +58,7 @@ namespace ArcadeTowerDefense.Tests
             var state = new GameState();
 
             Enemy d = state.GetStandardEnemy(EntityVariant.D);
-            Assert.Equal(80, d.Health);
+            Assert.Equal(160, d.Health);
             Assert.Equal(Enemy.DefaultSpeedModifier * 5, d.SpeedModifier);
             Assert.Equal(0.00075f, d.ChanceToFire);
 
@@ -71,11 +71,17 @@ namespace ArcadeTowerDefense.Tests
             Assert.Equal(0, s.ChanceToFire);
 
             Assert.Equal(1.9f, state.GetHunterEnemy(EntityVariant.D).SpeedModifier);
-            Assert.Equal(200, state.GetCargoEnemy(EntityVariant.C).Health);
+            Assert.Equal(400, state.GetCargoEnemy(EntityVariant.C).Health);
 
             Enemy beefy = state.GetBeefyEnemy(EntityVariant.A);
             Assert.Equal(AnimationType.Animated, beefy.AnimationType);
             Assert.NotNull(beefy.AnimatedSprite);
+
+            // A boss keeps its own health and speed through a reset.
+            BigBad boss = state.SpawnBigBad();
+            boss.Reset();
+            Assert.Equal(15000, boss.Health);
+            Assert.Equal(0.5f, boss.SpeedModifier);
         }
 
         [Fact]
@@ -83,8 +89,9 @@ namespace ArcadeTowerDefense.Tests
         {
             var state = new GameState();
             Player player = state.Player;
+            // 30 px apart, under the ship's radius of 15 plus the pickup's of about 22.4.
             Money near = state.GetMoney();
-            near.Position = player.Position + new Vector2(5, 0);
+            near.Position = player.Position + new Vector2(30, 0);
             Money far = state.GetMoney();
             far.Position = player.Position + new Vector2(300, 0);
 
@@ -107,19 +114,23 @@ namespace ArcadeTowerDefense.Tests
         }
 
         [Fact]
-        public void ResetClearsTheRoundButKeepsTheLevelAndNotTheStartingMoney()
+        public void ResetClearsTheRoundAndTheDirectorsQueueAndKeepsTheLevelAndTheStartingMoney()
         {
             var state = new GameState();
-            Assert.Equal(500, state.Money);
+            state.Money = 20;
             state.Allocate(2);
             state.GetStandardEnemy(EntityVariant.A);
             state.Player.Score = 70;
             state.IsPaused = true;
             Level scene = state.ActiveScene;
+            state.LevelDirector.Update(Step.Of(2000));
+            Assert.True(state.LevelDirector.SpawnQueuePointValue > 0);
 
             state.Reset();
 
-            Assert.Equal(0, state.Money);
+            // Nothing queued in the old round comes out in the new one.
+            state.LevelDirector.Update(Step.Of(500));
+            Assert.Equal(500, state.Money);
             Assert.Equal(0, state.Player.Score);
             Assert.False(state.IsPaused);
             Assert.All(state.Entities, e => Assert.False(e.IsActive));
@@ -187,6 +198,12 @@ namespace ArcadeTowerDefense.Tests
             director.IsActive = false;
             director.Update(Step.Of(5000));
             Assert.Single(state.Entities);
+
+            // A handler set after the state was made still hears of a wave.
+            int waves = 0;
+            state.OnNewWaveQueued = () => waves++;
+            director.OnWaveSpawned();
+            Assert.Equal(1, waves);
         }
 
         [Fact]

@@ -29,6 +29,8 @@ namespace ArcadeTowerDefense.Entities {
 		public override void Reset ()
 		{
 			base.Reset ();
+			Health = 15000f;
+			SpeedModifier = 0.5f;
 			RenderScale = 1f;
 		}
 

@@ -89,6 +89,7 @@ namespace ArcadeTowerDefense.Screens
             this.CurrentWave = 1;
             this.TimeElapsed = TimeSpan.Zero;
             this.TimeSinceLastBudgetUpdate = TimeSpan.Zero;
+            this.spawnQueue.Clear();
 
             this.DesiredSpawnQueuePointValue = DefaultBudget;
         }
