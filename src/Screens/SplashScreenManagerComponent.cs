@@ -108,10 +108,10 @@ namespace ArcadeTowerDefense.Screens {
 		/// <param name="index">Index.</param>
 		public void SetLogicalFirstPlayer(PlayerIndex index)
 		{
-			// Blocks until the track has played past 32 ms, so the gameplay components start only
-			// once music is running.
+			// Blocks while the track plays and has not yet passed 32 ms, so the gameplay components
+			// start once music is running, or at once if it did not start.
 			MediaPlayer.Play (SceneManager.BackgroundTrack);
-			while (MediaPlayer.PlayPosition < TimeSpan.FromMilliseconds (32)){}
+			while (MediaPlayer.State == MediaState.Playing && MediaPlayer.PlayPosition < TimeSpan.FromMilliseconds (32)){}
 			Visible = false;
 			Enabled = false;
 			SceneManager.Enabled = true;
