@@ -105,7 +105,7 @@ namespace ArcadeTowerDefense
 
         void SaveName(string name)
         {
-            var store = System.IO.IsolatedStorage.IsolatedStorageFile.GetUserStoreForApplication();
+            using var store = System.IO.IsolatedStorage.IsolatedStorageFile.GetUserStoreForApplication();
             // An existing name file is never overwritten, so only the first name chosen is
             // persisted.
             if (store.FileExists("name.txt"))

@@ -86,10 +86,11 @@ namespace ArcadeTowerDefense.Tests
         }
 
         [Fact]
-        public void RectangleContainsTruncatesThePointTowardZero()
+        public void RectangleContainsRoundsThePointDown()
         {
             var area = new Rectangle(0, 0, 10, 10);
-            Assert.True(RectangleExtensions.Contains(area, new Vector2(-0.5f, 9.9f)));
+            Assert.True(RectangleExtensions.Contains(area, new Vector2(0.5f, 9.9f)));
+            Assert.False(RectangleExtensions.Contains(area, new Vector2(-0.5f, 9.9f)));
             Assert.False(RectangleExtensions.Contains(area, new Vector2(10f, 5)));
         }
 

@@ -93,9 +93,9 @@ namespace ArcadeTowerDefense.Entities
                             enemy.State = EntityState.Damaged;
                             enemy.Damage += SplashDamage;
 
-                            // Counts a kill on every hit that leaves damage at or above health, so
-                            // an enemy already past that point is counted again by later blasts.
-                            if( enemy.Damage >= enemy.Health )
+                            // Counts a kill only on the hit that takes damage to or past health, so
+                            // later blasts on the same enemy do not count it again.
+                            if( enemy.Damage >= enemy.Health && enemy.Damage - SplashDamage < enemy.Health )
                             {
                                 Owner.KillCount += 1;
                             }

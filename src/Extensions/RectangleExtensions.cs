@@ -6,12 +6,12 @@ namespace ArcadeTowerDefense.Extensions
     public static class RectangleExtensions
     {
         /// <summary>
-        /// Truncates both coordinates toward zero, so a point at -0.5 tests as 0 and can count as
-        /// inside a rectangle starting at 0.
+        /// Rounds both coordinates down, so a point at -0.5 tests as -1 and lies outside a
+        /// rectangle starting at 0.
         /// </summary>
         public static bool Contains( this Rectangle rectangle, Vector2 point )
         {
-            return rectangle.Contains( new Point( (int) point.X, (int) point.Y ) );
+            return rectangle.Contains( new Point( (int) Math.Floor( point.X ), (int) Math.Floor( point.Y ) ) );
         }
     }
 }

@@ -48,9 +48,8 @@ namespace ArcadeTowerDefense.Components.Video
             base.LoadContent();
             spriteBatch = new SpriteBatch( GraphicsDevice );
 
-            // random.Next is evaluated again on each loop test, so the real count is not a single
-            // draw between 10 and 149.
-            for ( int i = 0; i < random.Next( 10, 150 ); i++ )
+            // Each count is drawn once, before its loop; this one between 10 and 149.
+            for ( int i = 0, count = random.Next( 10, 150 ); i < count; i++ )
             {
                 // Stars are scattered over an area four times the viewport in each direction,
                 // centred on the origin, so panning the camera still finds stars.
@@ -59,20 +58,20 @@ namespace ArcadeTowerDefense.Components.Video
 
                 // Each outer star adds a random number of stars of every other layer, so the
                 // smaller layers end up far denser.
-                for ( int j = 0; j < random.Next( 4, 16 ); j++ )
+                for ( int j = 0, count2 = random.Next( 4, 16 ); j < count2; j++ )
                 {
                     Vector2 star2 = new Vector2( random.Next( -GraphicsDevice.Viewport.Width * 2, GraphicsDevice.Viewport.Width * 2 ), random.Next( -GraphicsDevice.Viewport.Height * 2, GraphicsDevice.Viewport.Height * 2 ) );
                     star2Positions.Add( star2 );
                 }
 
                 // The lower bound of 0 lets an outer pass add none of this layer.
-                for ( int zj = 0; zj < random.Next( 0, 32 ); zj++ )
+                for ( int zj = 0, count3 = random.Next( 0, 32 ); zj < count3; zj++ )
                 {
                     Vector2 star3 = new Vector2( random.Next( -GraphicsDevice.Viewport.Width * 2, GraphicsDevice.Viewport.Width * 2 ), random.Next( -GraphicsDevice.Viewport.Height * 2, GraphicsDevice.Viewport.Height * 2 ) );
                     star3Positions.Add( star3 );
                 }
 
-                for ( int kj = 0; kj < random.Next( 0, 64 ); kj++ )
+                for ( int kj = 0, count4 = random.Next( 0, 64 ); kj < count4; kj++ )
                 {
                     Vector2 star4 = new Vector2( random.Next( -GraphicsDevice.Viewport.Width * 2, GraphicsDevice.Viewport.Width * 2 ), random.Next( -GraphicsDevice.Viewport.Height * 2, GraphicsDevice.Viewport.Height * 2 ) );
                     star4Positions.Add( star4 );
@@ -134,9 +133,9 @@ namespace ArcadeTowerDefense.Components.Video
 
         public override void Draw( GameTime gameTime )
         {
-            // Every layer uses depth 0 under FrontToBack sorting, so the order of these loops is
-            // what sets the visual stacking.
-            spriteBatch.Begin( SpriteSortMode.FrontToBack, BlendState.AlphaBlend, SamplerState.LinearClamp, DepthStencilState.Default, null, null, CameraTransform );
+            // Sprites are drawn in the order given, so the order of these loops is what sets the
+            // visual stacking.
+            spriteBatch.Begin( SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.LinearClamp, DepthStencilState.Default, null, null, CameraTransform );
 
             // Nebulae go first so every star layer is drawn over them.
             for ( int nps = 0; nps < nebulaPositions.Count; nps++ )
