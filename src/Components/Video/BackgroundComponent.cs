@@ -48,7 +48,6 @@ namespace ArcadeTowerDefense.Components.Video
             base.LoadContent();
             spriteBatch = new SpriteBatch( GraphicsDevice );
 
-            // Each count is drawn once, before its loop; this one between 10 and 149.
             for ( int i = 0, count = random.Next( 10, 150 ); i < count; i++ )
             {
                 // Stars are scattered over an area four times the viewport in each direction,
