@@ -224,14 +224,14 @@ namespace ArcadeTowerDefense {
         /// </summary>
         private void HandleInput() {
             if (TouchPanel.IsGestureAvailable) {
-                GestureSample Gesture = TouchPanel.ReadGesture();
+                GestureSample gesture = TouchPanel.ReadGesture();
                 // Any other gesture is consumed and ignored.
-                if (Gesture.GestureType != GestureType.Tap) {
+                if (gesture.GestureType != GestureType.Tap) {
                     return;
                 }
 
                 // Button = Rectangle(590,355,200,80)
-                if (new Rectangle(592, 357, 198, 78).Contains((int)Gesture.Position.X, (int)Gesture.Position.Y)) {
+                if (new Rectangle(592, 357, 198, 78).Contains((int)gesture.Position.X, (int)gesture.Position.Y)) {
                     var marketplaceTask = new MarketplaceReviewTask();
                     marketplaceTask.Show();
                     return;

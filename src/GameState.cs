@@ -113,7 +113,7 @@ namespace ArcadeTowerDefense
 		{
             // Player.Reset clears the multiplier, so it is saved here and restored after the field
             // is wiped.
-            var multiplyer = Player.Multiplier;
+            var multiplier = Player.Multiplier;
 			Player.Reset();
             LevelDirector.BackOff();
 
@@ -123,7 +123,7 @@ namespace ArcadeTowerDefense
 				Entities[i].IsActive = false;
 			}
 
-            Player.Multiplier = multiplyer;
+            Player.Multiplier = multiplier;
             // Pauses wave spawning after a death; the director is not reactivated here.
             LevelDirector.IsActive = false;
 		}

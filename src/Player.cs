@@ -285,12 +285,12 @@ namespace ArcadeTowerDefense
                 float maxTurnRate = MaximumTurnRatePerSecond * 0.016f;
                 float turnVariance = 1 + Vector2.Normalize(ProposedMovementDirection - Direction).Length();
                 maxTurnRate *= turnVariance;
-                var newCannonDirection = Vector2.Normalize(new Vector2(Direction.X + ProposedMovementDirection.X * maxTurnRate, Direction.Y + ProposedMovementDirection.Y * maxTurnRate));
+                var newDirection = Vector2.Normalize(new Vector2(Direction.X + ProposedMovementDirection.X * maxTurnRate, Direction.Y + ProposedMovementDirection.Y * maxTurnRate));
 
                 // Normalizing a zero vector gives NaN, which would corrupt Direction, so that
                 // result is discarded.
-                if (!float.IsNaN(newCannonDirection.X) && !float.IsNaN(newCannonDirection.Y))
-                    Direction = newCannonDirection;
+                if (!float.IsNaN(newDirection.X) && !float.IsNaN(newDirection.Y))
+                    Direction = newDirection;
             }
 
             Acceleration = new Vector2(Acceleration.X + (this.ProposedMovementDirection.X), Acceleration.Y - (this.ProposedMovementDirection.Y));

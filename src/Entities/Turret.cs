@@ -154,9 +154,9 @@ namespace ArcadeTowerDefense.Entities {
 					var dev = ((float)random.NextDouble()) * CannonEmitVariance;
 					if(random.Next (0,2)==1) dev = -dev;
 	
-					var lastDirection = Extensions.Vector2Extensions.ToRadians(Direction)+dev;
+					var angle = Extensions.Vector2Extensions.ToRadians(Direction)+dev;
 
-					var direction = Extensions.FloatExtensions.ToVector2(lastDirection);
+					var direction = Extensions.FloatExtensions.ToVector2(angle);
 					
 					dev = ((float)random.NextDouble()) * 5;
 					

@@ -12,13 +12,13 @@ namespace ArcadeTowerDefense.Input {
 		/// <summary>
 		/// The callbacks run in the order they were registered.
 		/// </summary>
-		List<Action < Vector3 >> funcLookup;
+		List<Action < Vector3 >> callbacks;
 		Vector3 accelerometerState;
 		Vector3 accelerometerOffset = Vector3.Zero;
 		Microsoft.Devices.Sensors.Accelerometer accelerometer;
 		public ControlScheme()
 		{
-			funcLookup = new List<Action <Vector3>>();
+			callbacks = new List<Action <Vector3>>();
 			accelerometer = new Microsoft.Devices.Sensors.Accelerometer();
 			try {
 				// If the sensor cannot be started, the exception is swallowed and the scheme still
@@ -30,9 +30,9 @@ namespace ArcadeTowerDefense.Input {
 		public void Update()
 		{
 			var reading = (accelerometer.CurrentValue.Acceleration)-accelerometerOffset;
-			for(int i = 0; i < funcLookup.Count; i++)
+			for(int i = 0; i < callbacks.Count; i++)
 			{
-				funcLookup[i](reading);
+				callbacks[i](reading);
 			}
 		}
 
@@ -64,7 +64,7 @@ namespace ArcadeTowerDefense.Input {
 		
 		public ControlScheme On (Accelerometer acc, Action<Vector3> callback)
 		{
-			funcLookup.Add (callback);
+			callbacks.Add (callback);
 			
 			return this;
 		}

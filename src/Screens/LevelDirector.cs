@@ -105,12 +105,12 @@ namespace ArcadeTowerDefense.Screens
                 SpawnQueuePointValue += def.BudgetValue;
             }
 
-            int scoreModulus = gameState.Player.Score - playerScoreAccountedFor;
+            int scoreGained = gameState.Player.Score - playerScoreAccountedFor;
 
             // The target rises by 2 only on a check where the score gained since the last raise is
             // an exact multiple of 50, including 0. With no score change this is true on every
             // check, so the budget also grows over time alone.
-            if (scoreModulus % 50 == 0)
+            if (scoreGained % 50 == 0)
             {
                 DesiredSpawnQueuePointValue += 2;
                 playerScoreAccountedFor = gameState.Player.Score;
@@ -127,20 +127,20 @@ namespace ArcadeTowerDefense.Screens
 
         void TrySpendBudget()
         {
-            int avaliableBudget = DesiredSpawnQueuePointValue-SpawnQueuePointValue;
+            int availableBudget = DesiredSpawnQueuePointValue-SpawnQueuePointValue;
             int maximumTries = 10;
             int currentCount = 1;
 
             // At most 9 random picks are made per call. A pick that costs more than the remaining
             // budget is skipped but still uses a try.
-            while (avaliableBudget >= 0)
+            while (availableBudget >= 0)
             {
                 int randomIndex = gameState.Random.Next(0, budgetSortedSpawnQueue.Count);
                 var definition = budgetSortedSpawnQueue[randomIndex];
 
-                if (definition.BudgetValue <= avaliableBudget)
+                if (definition.BudgetValue <= availableBudget)
                 {
-                    avaliableBudget -= definition.BudgetValue;
+                    availableBudget -= definition.BudgetValue;
                     SpawnQueuePointValue += definition.BudgetValue;
                     spawnQueue.Enqueue(definition);
                     

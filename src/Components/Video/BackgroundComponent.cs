@@ -11,7 +11,7 @@ namespace ArcadeTowerDefense.Components.Video
     {
         private Vector2 previousCameraTranslation;
         private SpriteBatch spriteBatch;
-        private Texture2D nebulaTexture;
+        private Texture2D spriteSheet;
         private Random random;
 
         private Rectangle nebulaTextureSourceRectangle = new Rectangle( 1236, 5, 195, 195 );
@@ -40,7 +40,7 @@ namespace ArcadeTowerDefense.Components.Video
             : base( game )
         {
             random = new Random();
-            nebulaTexture = spriteSheet;
+            this.spriteSheet = spriteSheet;
         }
 
         protected override void LoadContent()
@@ -140,27 +140,27 @@ namespace ArcadeTowerDefense.Components.Video
             for ( int nps = 0; nps < nebulaPositions.Count; nps++ )
             {
                 // All layers are drawn at half size in Silver, dimming the sprite colours.
-                spriteBatch.Draw( nebulaTexture, nebulaPositions[nps], nebulaTextureSourceRectangle, Color.Silver, 0f, Vector2.Zero, .5f, SpriteEffects.None, 0.0f );
+                spriteBatch.Draw( spriteSheet, nebulaPositions[nps], nebulaTextureSourceRectangle, Color.Silver, 0f, Vector2.Zero, .5f, SpriteEffects.None, 0.0f );
             }
 
             for ( int s4 = 0; s4 < star4Positions.Count; s4++ )
             {
-                spriteBatch.Draw( nebulaTexture, star4Positions[s4], star4TextureSourceRectangle, Color.Silver, 0f, Vector2.Zero, .5f, SpriteEffects.None, 0.0f );
+                spriteBatch.Draw( spriteSheet, star4Positions[s4], star4TextureSourceRectangle, Color.Silver, 0f, Vector2.Zero, .5f, SpriteEffects.None, 0.0f );
             }
 
             for ( int s3 = 0; s3 < star3Positions.Count; s3++ )
             {
-                spriteBatch.Draw( nebulaTexture, star3Positions[s3], star3TextureSourceRectangle, Color.Silver, 0f, Vector2.Zero, .5f, SpriteEffects.None, 0.0f );
+                spriteBatch.Draw( spriteSheet, star3Positions[s3], star3TextureSourceRectangle, Color.Silver, 0f, Vector2.Zero, .5f, SpriteEffects.None, 0.0f );
             }
 
-            for ( int s22 = 0; s22 < star2Positions.Count; s22++ )
+            for ( int s2 = 0; s2 < star2Positions.Count; s2++ )
             {
-                spriteBatch.Draw( nebulaTexture, star2Positions[s22], star2TextureSourceRectangle, Color.Silver, 0f, Vector2.Zero, .5f, SpriteEffects.None, 0.0f );
+                spriteBatch.Draw( spriteSheet, star2Positions[s2], star2TextureSourceRectangle, Color.Silver, 0f, Vector2.Zero, .5f, SpriteEffects.None, 0.0f );
             }
 
             for ( int s1 = 0; s1 < star1Positions.Count; s1++ )
             {
-                spriteBatch.Draw( nebulaTexture, star1Positions[s1], star1TextureSourceRectangle, Color.Silver, 0f, Vector2.Zero, .5f, SpriteEffects.None, 0.0f );
+                spriteBatch.Draw( spriteSheet, star1Positions[s1], star1TextureSourceRectangle, Color.Silver, 0f, Vector2.Zero, .5f, SpriteEffects.None, 0.0f );
             }
 
             spriteBatch.End();

@@ -93,8 +93,8 @@ namespace ArcadeTowerDefense.Components.Video
 
         public override void Draw(GameTime gameTime)
         {
-            // Despite the name, this is an orange tint at 65% alpha, used for every flash.
-            Color yellow = new Color(1, 0.35f, 0f, .65f);
+            // An orange tint at 65% alpha, used for every flash.
+            Color flashColor = new Color(1, 0.35f, 0f, .65f);
 
             // Sprites use AlphaBlend while text and flashes use NonPremultiplied below, so each
             // group needs its own Begin/End pair.
@@ -140,7 +140,7 @@ namespace ArcadeTowerDefense.Components.Video
                 // The flash grows from 0.25 to 1.25 of its source size over its 340 ms life, drawn
                 // about its centre.
                 var modifiedScale = ((float)(flash.TimeElapsed.TotalMilliseconds / flash.AnimationDuration.TotalMilliseconds)) + .25f;
-                spriteBatch.Draw(spriteSheet, flash.Position, flash.SourceRectangle, yellow, 0, new Vector2(flash.SourceRectangle.Width / 2, flash.SourceRectangle.Height / 2), modifiedScale, SpriteEffects.None, 0);
+                spriteBatch.Draw(spriteSheet, flash.Position, flash.SourceRectangle, flashColor, 0, new Vector2(flash.SourceRectangle.Width / 2, flash.SourceRectangle.Height / 2), modifiedScale, SpriteEffects.None, 0);
                
             }
             spriteBatch.End();

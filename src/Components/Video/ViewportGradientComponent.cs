@@ -17,17 +17,17 @@ namespace ArcadeTowerDefense.Components.Video
 		/// <summary>
 		/// The whole sprite sheet is held here; only the region at 1457,4 (512x512) is drawn.
 		/// </summary>
-		private Texture2D viewportTexture;
+		private Texture2D spriteSheet;
 		private SpriteBatch spriteBatch;
 		private Rectangle srcRect = new Rectangle(1457,4,512,512);
 		/// <summary>
 		/// Alpha 0.95 lets a little of the scene show through the overlay.
 		/// </summary>
-		private Color c = new Color(1f,1f,1f,0.95f);
+		private Color overlayColor = new Color(1f,1f,1f,0.95f);
 		
 		public ViewportGradientComponent (Game game, Texture2D spriteSheet) : base (game)
 		{
-			viewportTexture = spriteSheet;
+			this.spriteSheet = spriteSheet;
 		}
 		
 		protected override void LoadContent ()
@@ -40,10 +40,10 @@ namespace ArcadeTowerDefense.Components.Video
 			spriteBatch.Begin ();
 			// The 512x512 region is stretched to the full viewport, so the gradient scales with
 			// any screen size.
-			spriteBatch.Draw(viewportTexture,
+			spriteBatch.Draw(spriteSheet,
 			                   new Rectangle(0,0,GraphicsDevice.Viewport.Width,GraphicsDevice.Viewport.Height),
-			                   new Rectangle(1457,4,512,512),
-			                   c);
+			                   srcRect,
+			                   overlayColor);
 			spriteBatch.End ();
 		}
 	}
