@@ -135,7 +135,7 @@ namespace ArcadeTowerDefense {
                 spriteBatch.DrawString(
                     defaultFont,
                     "trial",
-                    new Vector2(670 * 1F, 150 * 1F),
+                    new Vector2(670, 150),
                     Color.White,
                     0,
                     Vector2.Zero,
@@ -147,7 +147,7 @@ namespace ArcadeTowerDefense {
             spriteBatch.DrawString(
                 defaultFont,
                 "http://www.game-site.example",
-                new Vector2(530 * 1F, 435 * 1F),
+                new Vector2(530, 435),
                 Color.White,
                 0,
                 Vector2.Zero,
@@ -158,7 +158,7 @@ namespace ArcadeTowerDefense {
             spriteBatch.DrawString(
                 defaultFont,
                 "\"iron plague\" art by sam rivers (artsite.example)",
-                new Vector2(330 * 1F, 455 * 1F),
+                new Vector2(330, 455),
                 Color.White,
                 0,
                 Vector2.Zero,
@@ -169,7 +169,7 @@ namespace ArcadeTowerDefense {
             spriteBatch.DrawString(
                 defaultFont,
                 "v1.6.0.0",
-                new Vector2(720 * 1F, 0 * 1F),
+                new Vector2(720, 0),
                 Color.White,
                 0,
                 Vector2.Zero,
@@ -177,13 +177,11 @@ namespace ArcadeTowerDefense {
                 SpriteEffects.None,
                 0);
 
-            float c = 1F;
-            // Full white, alpha 1; c is a single value for all four channels.
-            Color splashColor = new Color(c, c, c, c);
+            Color splashColor = Color.White;
             spriteBatch.DrawString(
                 defaultFont,
                 "tap anywhere to start",
-                new Vector2(205 * 1F, 200 * 1F),
+                new Vector2(205, 200),
                 splashColor,
                 0,
                 Vector2.Zero,
@@ -208,7 +206,7 @@ namespace ArcadeTowerDefense {
             spriteBatch.DrawString(
                 defaultFont,
                 "rate",
-                new Vector2(650 * 1F, 370 * 1F),
+                new Vector2(650, 370),
                 splashColor,
                 0,
                 Vector2.Zero,

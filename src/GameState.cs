@@ -218,9 +218,6 @@ namespace ArcadeTowerDefense
 			}
 		}
 
-        /// <summary>
-        /// Health is set twice with the same value, so the second assignment has no effect.
-        /// </summary>
         public Enemy GetEnemyFromDefinition(EnemyDefinition definition)
         {
             Enemy e = GetEnemyFromPool (); 
@@ -228,7 +225,6 @@ namespace ArcadeTowerDefense
             e.Health = definition.Health;
             e.SpeedModifier = definition.AccelerationRate;
             e.Damage = 0;
-            e.Health = definition.Health;
             e.DecelerationRate = definition.DecelerationRate;
             e.AnimationType = definition.AnimationType;
             e.AnimatedSprite = definition.SpriteInformation;
@@ -455,7 +451,6 @@ namespace ArcadeTowerDefense
 			}
 
 			newPickup.Value = DifficultySettings.MoneyValue;
-			newPickup.RenderColor = Color.GreenYellow;
 			newPickup.RenderColor = Color.GreenYellow;
 			newPickup.FrameInformation = new Rectangle (397, 5, 50, 50);
 

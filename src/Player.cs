@@ -294,7 +294,6 @@ namespace ArcadeTowerDefense
             }
 
             Acceleration = new Vector2(Acceleration.X + (this.ProposedMovementDirection.X), Acceleration.Y - (this.ProposedMovementDirection.Y));
-            Acceleration = new Vector2(Acceleration.X, Acceleration.Y);
 
             Velocity = new Vector2(Velocity.X + Acceleration.X, Velocity.Y - Acceleration.Y );
 

@@ -27,7 +27,6 @@ namespace ArcadeTowerDefense.Entities
 		public Enemy (GameState state) : base(state)
 		{
 			Id = "Enemy";
-			Bullets = null;
 			RadiusSquared = 500;
 
 			// Every enemy gets five bullets owned by itself; GetEnemyFromDefinition can later grow

@@ -111,9 +111,7 @@ namespace ArcadeTowerDefense.Entities {
 				// the target is above.
 				var dir = new Vector2(TargetEntity.Position.X - Position.X, Position.Y - TargetEntity.Position.Y);
 
-				var newDir = Vector2.Normalize (dir);
-
-				Direction = newDir;
+				Direction = Vector2.Normalize (dir);
 
 				Fire (gameTime,gameState);
 				

@@ -40,9 +40,7 @@ namespace ArcadeTowerDefense.Input {
 		{
 			// Spins until the sensor gives valid data, blocking the calling thread.
 			while(!(accelerometer.IsDataValid)){}
-			var state = accelerometer.CurrentValue;
-			
-			var grav = state.Acceleration;
+			var grav = accelerometer.CurrentValue.Acceleration;
 			// If the phone is tilted well over on X or Y, the reading is treated as unusable as a
 			// rest position and no offset is applied.
 			if( Math.Abs (grav.X) > 0.7 || Math.Abs (grav.Y) > 0.7 )

@@ -163,7 +163,7 @@ namespace ArcadeTowerDefense.Screens
                 // until the point lies inside the level boundary.
                 var direction = Vector2.Normalize(gameState.Random.NextVector2());
                 int randomValue = gameState.Random.Next(300, 500);
-                direction *= (float)randomValue;
+                direction *= randomValue;
 
                 e.Position = gameState.Player.Position + direction;
 
