@@ -12,17 +12,17 @@ using Xunit;
 namespace ArcadeTowerDefense.Tests
 {
     /// <summary>
-    /// One test a job, played on the running game as a player plays it: taps, Back, tilt and the
-    /// name typed at the prompt. Each starts from the splash.
+    /// One test for each thing a player does, played on the running game as a player plays it:
+    /// taps, Back, tilt and the name typed at the prompt. Each starts from the splash.
     /// </summary>
     [Collection("game")]
-    public class JobTests
+    public class PlayTests
     {
         private static readonly Rectangle TapToStart = new Rectangle(205, 200, 400, 35);
 
         private readonly GameRun run = GameRun.Shared;
 
-        public JobTests()
+        public PlayTests()
         {
             run.ToSplash();
         }
